@@ -1195,7 +1195,17 @@ namespace Merger {
         }
 
         #region Save / Load
+        /// <summary>
+        /// Writes the starting board and its solution to the file Load reads for this level.
+        /// </summary>
         public void Save(List<GameObject> data) {
+            using (StreamWriter sw = new StreamWriter(@"Content/Levels/" + difficultyLevel + "/" + levelToLoad + ".txt")) {
+                foreach (GameObject g in data)
+                    sw.WriteLine(g.ToString());
+                sw.WriteLine("moves");
+                foreach (Move m in solutionList)
+                    sw.WriteLine(m.ToString());
+            }
         }
         ///
         /// <summary>

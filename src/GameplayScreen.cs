@@ -29,6 +29,11 @@ namespace Merger
 
         List<GameSceneObject> gameScenes;
 
+        /// <summary>
+        /// True while the pause menu covers this screen; the scenes hide their boards then.
+        /// </summary>
+        public bool IsStatePaused { get; private set; }
+
         #endregion
 
         #region Initialization
@@ -154,6 +159,7 @@ namespace Merger
             // Passing false keeps this screen from transitioning off when the pause menu covers
             // it; the dimming below handles the cover instead.
             base.Update(gameTime, otherScreenHasFocus, false);
+            IsStatePaused = coveredByOtherScreen;
 
             // Gradually fade in or out depending on whether we are covered by the pause screen.
             if (coveredByOtherScreen)

@@ -345,7 +345,7 @@ namespace Merger
             SpriteFont font = ScreenManager.Font;
             SpriteFont fontSmall = ScreenManager.FontSmall;
             Viewport vp = ScreenManager.GraphicsDevice.Viewport;
-            spriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.NonPremultiplied);
+            spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             // Squaring the transition position makes the slide ease toward its final place.
             float transitionOffset = (float)Math.Pow(TransitionPosition, 2);

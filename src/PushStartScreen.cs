@@ -84,6 +84,7 @@ namespace Merger
                     if (signedInGamer != null)
                     {
                         Game1.playSound(3);
+                        Game1.gamerProfile = signedInGamer;
                         
                         Game1.openDeviceWithPlayer((PlayerIndex)playerIndex);
                         ScreenManager.AddScreen(new MainMenuScreen(), (PlayerIndex)playerIndex);
