@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
+using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -148,14 +149,82 @@ namespace Merger.Tests
             Press(Pad(Vector2.Zero, buttons));
         }
 
+        public static GameSceneObject Scene()
+        {
+            return Field<List<GameSceneObject>>(Top<GameplayScreen>(), "gameScenes")[0];
+        }
+
         /// <summary>
-        /// A private field of the object's class or of a class it derives from.
+        /// The player marks the piece, holds A and pushes the stick toward the target cell, then lets go.
+        /// </summary>
+        public static void Merge(GameSceneObject scene, GameObject piece, Vector2 target)
+        {
+            SetField(scene, "markedObject", piece);
+            Vector2 direction = target - piece.boardPosition;
+            Press(Pad(Vector2.Normalize(new Vector2(direction.X, -direction.Y)), Buttons.A), 30);
+        }
+
+        /// <summary>
+        /// Plays the puzzle's stored solution by hand, last split first. The cells are followed
+        /// rather than the pieces: on a cell with two pieces the game merges either one.
+        /// </summary>
+        public static void SolveByHand(GameSceneObject scene)
+        {
+            List<GameObject> pieces = scene.gameObjects;
+            List<Move> solution = Field<List<Move>>(scene, "solutionList").ToList();
+            Dictionary<GameObject, Vector2> cells = pieces.ToDictionary(g => g, g => g.boardPosition);
+            for (int i = solution.Count - 1; i >= 0; i--)
+            {
+                GameObject first = null, second = null;
+                solution[i].getObjects(ref first, ref second);
+                Vector2 from = cells[first], to = cells[second];
+                cells[first] = (from + to) / 2;
+                cells[second] = new Vector2(-2, -2);
+                Merge(scene, pieces.First(g => g.boardPosition == from), to);
+            }
+        }
+
+        /// <summary>
+        /// Steps frames until the condition holds, for at most a minute of game time.
+        /// </summary>
+        public static void Until(Func<bool> condition)
+        {
+            for (int i = 0; i < 360 && !condition(); i++)
+                Frames(10);
+            Assert.True(condition());
+        }
+
+        /// <summary>
+        /// The board fits the playfield and every stored move, last first, is a valid merge into a
+        /// free cell, ending with one piece.
+        /// </summary>
+        public static void AssertSolvable(GameSceneObject scene)
+        {
+            List<GameObject> pieces = scene.gameObjects;
+            List<Move> solution = Field<List<Move>>(scene, "solutionList");
+            Assert.Equal(pieces.Count - 1, solution.Count);
+            Assert.All(pieces, g => Assert.True(g.boardPosition.X >= 1 && g.boardPosition.X <= 9 && g.boardPosition.Y >= 1 && g.boardPosition.Y <= 9));
+            for (int i = solution.Count - 1; i >= 0; i--)
+            {
+                GameObject first = null, second = null;
+                solution[i].getObjects(ref first, ref second);
+                Vector2 middle = (first.boardPosition + second.boardPosition) / 2;
+                Assert.True(scene.checkValidMerge(first.boardPosition, second.boardPosition));
+                Assert.DoesNotContain(pieces, g => g.boardPosition == middle);
+                first.boardPosition = middle;
+                second.boardPosition = new Vector2(-2, -2);
+            }
+            Assert.Single(pieces, g => g.boardPosition.X > 0);
+        }
+
+        /// <summary>
+        /// A field of the object's class or of a class it derives from, private ones too.
         /// </summary>
         static FieldInfo PrivateField(object owner, string name)
         {
             for (Type type = owner.GetType(); ; type = type.BaseType)
             {
-                FieldInfo field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+                FieldInfo field = type.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
                 if (field != null)
                     return field;
             }
