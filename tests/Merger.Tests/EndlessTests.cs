@@ -33,6 +33,16 @@ namespace Merger.Tests
             GameSceneObject scene = Scene();
             Assert.Equal(GameModes.Endless, scene.gameMode);
             Assert.Equal(6, scene.gameObjects.Count);
+
+            // Some other blob lies within 45 degrees of one of the eight stick directions.
+            GameObject marked = Field<GameObject>(scene, "markedObject");
+            for (int i = 0; i < 8 && Field<GameObject>(scene, "markedObject") == marked; i++)
+            {
+                double angle = i * System.Math.PI / 4;
+                Press(Pad(new Vector2((float)System.Math.Cos(angle), (float)System.Math.Sin(angle))), 5);
+            }
+            Assert.NotSame(marked, Field<GameObject>(scene, "markedObject"));
+
             Frames(120);
             Assert.True(Field<float>(scene, "currentTimer") < 99);
             Assert.Equal(3, Field<int>(scene, "lives"));
