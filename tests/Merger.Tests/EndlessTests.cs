@@ -57,21 +57,23 @@ namespace Merger.Tests
             last.getObjects(ref first, ref second);
             Vector2 firstStart = first.boardPosition, secondStart = second.boardPosition;
 
+            // Another piece may share the target cell; the game then takes the first one on it.
             Merge(scene, first, secondStart);
             Assert.Equal((firstStart + secondStart) / 2, first.boardPosition);
-            Assert.Equal(new Vector2(-2, -2), second.boardPosition);
+            GameObject taken = scene.gameObjects.Single(g => g.boardPosition == new Vector2(-2, -2));
+            Assert.Same(scene.gameObjects.First(g => g == taken || g.boardPosition == secondStart), taken);
             Assert.Equal(4, Field<int>(scene, "numberOfMoves"));
 
-            // A drag to a piece that is not two cells away merges nothing.
-            GameObject other = scene.gameObjects.First(g => g.boardPosition.X > 0 && g != first && !scene.checkValidMerge(first.boardPosition, g.boardPosition));
-            Vector2 otherStart = other.boardPosition;
+            // A drag onto a piece a knight's move away, not two cells straight or diagonal, merges nothing.
+            GameObject other = scene.gameObjects.First(g => g.boardPosition.X > 0 && g != first);
+            Vector2 otherStart = other.boardPosition = first.boardPosition + new Vector2(2, 1);
             Merge(scene, first, otherStart);
             Assert.Equal(otherStart, other.boardPosition);
             Assert.Single(scene.moveList);
 
             Press(Buttons.B);
             Assert.Equal(firstStart, first.boardPosition);
-            Assert.Equal(secondStart, second.boardPosition);
+            Assert.Equal(secondStart, taken.boardPosition);
             Assert.Equal(5, Field<int>(scene, "numberOfMoves"));
             Assert.False(Field<bool>(scene, "dontLookBack"));
         }
