@@ -270,8 +270,10 @@ namespace Merger
             if (device2 == null || !device2.IsConnected)
                 return;
             // The load opens and disposes its own container, so it has to run before this method
-            // opens one.
+            // opens one. A table that could not be read is left as it is.
             List<SaveGameData> scores = DoLoadGame();
+            if (scores == null)
+                return;
             Stream stream = null;
             StorageContainer container = null;
             try
@@ -341,6 +343,9 @@ namespace Merger
             if (device2 == null || !device2.IsConnected)
                 return;
             List<LevelData> level = DoLoadLevelData();
+            // Progress that could not be read is left as it is.
+            if (level == null)
+                return;
             Stream stream = null;
             StorageContainer container = null;
             try
@@ -442,8 +447,10 @@ namespace Merger
             if (device2 == null || !device2.IsConnected)
                 return;
             // Loaded before this method opens its container, because the load opens and disposes
-            // its own.
+            // its own. Medals that could not be read are left as they are.
             List<MedalData> medals = DoLoadMedalData();
+            if (medals == null)
+                return;
             Stream stream = null;
             StorageContainer container = null;
             try

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
@@ -84,6 +85,23 @@ namespace Merger.Tests
             Assert.IsType<MedalsPopup>(Screens.Single());
             Assert.Equal(new[] { Medal.CLEAR_NORMAL }, Game1.DoLoadMedalData().Where(m => m.mOwn).Select(m => m.mMedal));
             Assert.All(Game1.DoLoadLevelData(), l => Assert.Equal(l.DifficultyName == "Normal", l.cleared));
+        }
+
+        [Fact]
+        public void ASaveLeavesAFileItCouldNotReadAsItIs()
+        {
+            Reset();
+            ChooseDevice();
+            string folder = Directory.CreateDirectory(Path.Combine(SaveFolder, "Merger", "Merger Save")).FullName;
+            string[] files = { "savegame.sav", "leveldata_" + Game1.gamerProfile.Gamertag + ".sav", "medaldata_" + Game1.gamerProfile.Gamertag + ".sav" };
+            foreach (string file in files)
+                File.WriteAllText(Path.Combine(folder, file), "<?xml version=\"1.0\"?>\n<ArrayOf");
+
+            Run(() => Game1.DoSaveGame(new SaveGameData { PlayerName = "new", Score = 100 }));
+            Run(() => Game1.DoSaveLevelData("Easy", "Level 1"));
+            Run(() => Game1.DoSaveMedalData(Medal.REACH_LOW, Game1.screenManager, PlayerIndex.One));
+
+            Assert.All(files, file => Assert.Equal("<?xml version=\"1.0\"?>\n<ArrayOf", File.ReadAllText(Path.Combine(folder, file))));
         }
     }
 }
