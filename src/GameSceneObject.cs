@@ -223,7 +223,7 @@ namespace Merger {
         
         /// <summary>
         /// Splits the screen for split-screen play. Two players halve the width, and three or more
-        /// also halve the height. playerNumber / 2 picks the column and % 2 picks the row. With
+        /// also halve the height. playerNumber % 2 picks the column and / 2 picks the row. With
         /// four players, player 3 gets column 1, row 1.
         /// </summary>
         public void LoadContent(ContentManager content, Viewport viewport, int playerNumber, int numberOfPlayers) {
@@ -261,8 +261,8 @@ namespace Merger {
                 this.viewport.Height = this.viewport.Height / 2;
             }
 
-            this.viewport.X = (playerNumber / 2) * this.viewport.Width;
-            this.viewport.Y = (playerNumber % 2) * this.viewport.Height;
+            this.viewport.X = (playerNumber % 2) * this.viewport.Width;
+            this.viewport.Y = (playerNumber / 2) * this.viewport.Height;
         }
 
         /// <summary>
@@ -997,10 +997,6 @@ namespace Merger {
                             leftThumbZero = true;
                         }
                     }
-                    // Saved here, before the X check, so the gamepad X test below compares against
-                    // the current state.
-                    lastGamePadState = gamePadState;
-
                     if ((keyboardState.IsKeyDown(Keys.X) && lastKeyboardState.IsKeyUp(Keys.X)) || (gamePadState.IsButtonDown(Buttons.X) && lastGamePadState.IsButtonUp(Buttons.X))) {
                         if (!dead) {
                             if (timestoppers > 0) {
@@ -1030,6 +1026,7 @@ namespace Merger {
                         }
                     }
 
+                    lastGamePadState = gamePadState;
                     lastKeyboardState = keyboardState;
                 }
             }
