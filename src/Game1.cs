@@ -589,13 +589,11 @@ namespace Merger
                 List<LevelData> level = new List<LevelData>();
                 foreach(String s in difficulty) 
                 {
-                    string th = "Level 1";
                     for (int i = 1; i <= 20; i++)
                     {
-                        th = "Level " + i;
                         LevelData newLevel = new LevelData();
                         newLevel.DifficultyName = s;
-                        newLevel.LevelName = th;
+                        newLevel.LevelName = "Level " + i;
                         newLevel.cleared = false;
                         level.Add(newLevel);
                     }
@@ -621,13 +619,11 @@ namespace Merger
                     level2 = new List<LevelData>();
                     foreach(String s in difficulty) 
                     {
-                        string th = "Level 1";
                         for (int i = 1; i <= 20; i++)
                         {
-                            th = "Level " + i;
                             LevelData newLevel = new LevelData();
                             newLevel.DifficultyName = s;
-                            newLevel.LevelName = th;
+                            newLevel.LevelName = "Level " + i;
                             newLevel.cleared = false;
                             level2.Add(newLevel);
                         }
@@ -852,8 +848,6 @@ namespace Merger
             try
             {
                 Stream stream = TitleContainer.OpenStream("ship.dds");
-
-                StreamReader sr = new StreamReader(stream);
 
                 Console.WriteLine("File Size: " + stream.Length);
 

@@ -810,8 +810,6 @@ namespace Merger {
                     } else {
                         solvingTimer = 0.2f;
                         if (moveList.Count() > 0) {
-                            int i = solutionList.Count() - moveList.Count();
-
                             moveList.Last().getObjects(ref selectedObject, ref mergeToObject);
                             // An undo starts with both pieces on the merged cell and spreads them
                             // back out to the positions stored in the move.
@@ -1145,7 +1143,7 @@ namespace Merger {
                     // Draws one drag blob per pixel between the piece and the marker. The size
                     // follows |sin| over -1..1, so it is 0.5 to about 0.92 of full size.
                     for (int i = 0; i < smallDist; i++) {
-                        float metri = ((float)i / (float)smallDist) * 2 - 1;
+                        float metri = ((float)i / smallDist) * 2 - 1;
                         sOP += drawVec;
                         spriteBatch.Draw(dragblob, sOP, null, Color.White, 0, new Vector2(32, 32), ((float)Math.Abs(Math.Sin(metri)) / 2 + 0.5f), SpriteEffects.None, 1);
                     }

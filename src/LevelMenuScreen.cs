@@ -230,9 +230,9 @@ namespace Merger
                                         // Reading the gamer or showing the marketplace can throw,
                                         // for example with no profile signed in on this pad; the
                                         // catch swallows this so the menu keeps running.
-                                        SignedInGamer gamer = Gamer.SignedInGamers[(PlayerIndex)(playerIndex)];
+                                        SignedInGamer gamer = Gamer.SignedInGamers[(PlayerIndex)playerIndex];
                                         if (gamer.IsSignedInToLive && gamer.Privileges.AllowPurchaseContent)
-                                            Guide.ShowMarketplace((PlayerIndex)(playerIndex));
+                                            Guide.ShowMarketplace((PlayerIndex)playerIndex);
                                         else
                                         {
                                             MessageBoxScreen2 messageBox = new MessageBoxScreen2("This Profile can not use the Marketplace");
@@ -344,7 +344,6 @@ namespace Merger
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
             SpriteFont font = ScreenManager.Font;
             SpriteFont fontSmall = ScreenManager.FontSmall;
-            Viewport vp = ScreenManager.GraphicsDevice.Viewport;
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.NonPremultiplied);
 
             // Squaring the transition position makes the slide ease toward its final place.

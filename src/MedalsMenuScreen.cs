@@ -191,7 +191,6 @@ namespace Merger
 
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
             SpriteFont font = ScreenManager.Font;
-            Viewport viewport = ScreenManager.GraphicsDevice.Viewport;
 
 
             spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.NonPremultiplied);

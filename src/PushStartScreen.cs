@@ -151,7 +151,6 @@ namespace Merger
 
             // Draw something in the middle of the screen.
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
-            SpriteFont spriteFont = ScreenManager.Font;
             Viewport viewport = ScreenManager.GraphicsDevice.Viewport;
 
             spriteBatch.Begin(SpriteSortMode.FrontToBack, BlendState.NonPremultiplied);

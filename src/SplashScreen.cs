@@ -35,7 +35,7 @@ namespace Merger
 
             // Converts this frame's elapsed milliseconds to seconds and keeps a running total
             // since the screen opened.
-            time += (float)gameTime.ElapsedGameTime.Milliseconds / 1000.0f;
+            time += gameTime.ElapsedGameTime.Milliseconds / 1000.0f;
             // After three seconds, the background and start screens are added before this screen
             // removes itself, so there is always a screen on the stack.
             if (time > 3)
@@ -49,7 +49,6 @@ namespace Merger
         public override void Draw(GameTime gameTime)
         {
             SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
-            SpriteFont font = ScreenManager.Font;
             Viewport viewport = ScreenManager.GraphicsDevice.Viewport;
 
             ScreenManager.GraphicsDevice.Clear(Color.Black);

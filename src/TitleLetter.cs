@@ -34,8 +34,8 @@ namespace Merger
             // bounds is the draw scale. Each axis starts at 1.0 and swings between about 0.95 and
             // 1.05.
             bounds = new Vector2(1.0f, 1.0f);
-            width = random.Next(2) == 0 ? true : false;
-            height = random.Next(2) == 0 ? true : false;
+            width = random.Next(2) == 0;
+            height = random.Next(2) == 0;
             // Each axis changes by 0.07-0.09 per second. Example: at 0.08, a 0.1 swing takes about
             // 1.25 seconds.
             speedX = (float)random.NextDouble() * 0.02f + 0.07f;
