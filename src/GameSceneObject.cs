@@ -1059,7 +1059,7 @@ namespace Merger {
         /// </summary>
         public void selectNewObject(Vector2 control) {
             GameObject best = null;
-            float bestOne = 0;
+            float bestCost = 0;
             foreach (GameObject g in gameObjects) {
                 if (g != markedObject && g.boardPosition.X > 0) {
                     Vector2 dir = g.boardPosition - markedObject.boardPosition;
@@ -1070,22 +1070,22 @@ namespace Merger {
                         temp = 1 - temp;
                         float dist = Vector2.Distance(markedObject.boardPosition, g.boardPosition);
                         dist /= 4;
-                        float huzzah = temp + dist;
-                        System.Console.WriteLine("dot: " + temp + " dist: " + dist + " = " + huzzah);
+                        float cost = temp + dist;
+                        System.Console.WriteLine("dot: " + temp + " dist: " + dist + " = " + cost);
                         if (best == null) {
                             best = g;
-                            bestOne = huzzah;
+                            bestCost = cost;
                         } else {
-                            if (huzzah < bestOne) {
+                            if (cost < bestCost) {
                                 best = g;
-                                bestOne = huzzah;
+                                bestCost = cost;
                             }
                         }
                     }
                 }
             }
             if (best != null) {
-                System.Console.WriteLine("best vector: " + bestOne);
+                System.Console.WriteLine("best vector: " + bestCost);
                 System.Console.WriteLine();
                 markedObject = best;
             }

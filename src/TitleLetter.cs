@@ -17,9 +17,9 @@ namespace Merger
         Texture2D sprite;
         public Vector2 position;
         private float layer;
-        Vector2 bounds;
-        bool width;
-        bool height;
+        Vector2 scale;
+        bool growingX;
+        bool growingY;
         float speedX;
         float speedY;
 
@@ -31,11 +31,10 @@ namespace Merger
             this.sprite = sprite;
             this.position = position;
             this.layer = layer;
-            // bounds is the draw scale. Each axis starts at 1.0 and swings between about 0.95 and
-            // 1.05.
-            bounds = new Vector2(1.0f, 1.0f);
-            width = random.Next(2) == 0;
-            height = random.Next(2) == 0;
+            // Each axis of the draw scale starts at 1.0 and swings between about 0.95 and 1.05.
+            scale = new Vector2(1.0f, 1.0f);
+            growingX = random.Next(2) == 0;
+            growingY = random.Next(2) == 0;
             // Each axis changes by 0.07-0.09 per second. Example: at 0.08, a 0.1 swing takes about
             // 1.25 seconds.
             speedX = (float)random.NextDouble() * 0.02f + 0.07f;
@@ -48,29 +47,29 @@ namespace Merger
         /// </summary>
         public void Draw(SpriteBatch spriteBatch, GameTime gameTime, Color color)
         {
-            if (width)
-                bounds.X += ((float)gameTime.ElapsedGameTime.Milliseconds / 1000) * speedX;
+            if (growingX)
+                scale.X += ((float)gameTime.ElapsedGameTime.Milliseconds / 1000) * speedX;
             else
-                bounds.X -= ((float)gameTime.ElapsedGameTime.Milliseconds / 1000) * speedX;
-            if (height)
-                bounds.Y += ((float)gameTime.ElapsedGameTime.Milliseconds / 1000) * speedY;
+                scale.X -= ((float)gameTime.ElapsedGameTime.Milliseconds / 1000) * speedX;
+            if (growingY)
+                scale.Y += ((float)gameTime.ElapsedGameTime.Milliseconds / 1000) * speedY;
             else
-                bounds.Y -= ((float)gameTime.ElapsedGameTime.Milliseconds / 1000) * speedY;
+                scale.Y -= ((float)gameTime.ElapsedGameTime.Milliseconds / 1000) * speedY;
 
             // The direction flips only once the limit has been passed, so the scale can overshoot
             // by up to one frame's step.
-            if (width && bounds.X >= 1.05f)
-                width = false;
-            else if (!width && bounds.X <= 0.95f)
-                width = true;
-            if (height && bounds.Y >= 1.05f)
-                height = false;
-            else if (!height && bounds.Y <= 0.95f)
-                height = true;
+            if (growingX && scale.X >= 1.05f)
+                growingX = false;
+            else if (!growingX && scale.X <= 0.95f)
+                growingX = true;
+            if (growingY && scale.Y >= 1.05f)
+                growingY = false;
+            else if (!growingY && scale.Y <= 0.95f)
+                growingY = true;
 
             // The origin is the sprite's centre, so position is the letter's centre and the scale
             // grows and shrinks around it.
-            spriteBatch.Draw(sprite, position, sprite.Bounds, color, 0, new Vector2(sprite.Width / 2f, sprite.Height / 2f), bounds, SpriteEffects.None, layer);
+            spriteBatch.Draw(sprite, position, sprite.Bounds, color, 0, new Vector2(sprite.Width / 2f, sprite.Height / 2f), scale, SpriteEffects.None, layer);
         }
     }
 }
