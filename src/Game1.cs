@@ -529,7 +529,7 @@ namespace Merger
                 if (!container.FileExists(filename))
                 {
                     scores = new List<SaveGameData>();
-                    scores.Add(new SaveGameData { PlayerName = "Taldavex", Score = 49984 });
+                    scores.Add(new SaveGameData { PlayerName = "Taldavex", Score = HighscoreScreen.CREATOR_SCORE });
                     for (int i = 0; i < 9; i++)
                     {
                         scores.Add(new SaveGameData { PlayerName = "", Score = 0 });
@@ -546,7 +546,7 @@ namespace Merger
                 if (scores == null || scores.Count < 10)
                 {
                     scores = new List<SaveGameData>();
-                    scores.Add(new SaveGameData { PlayerName = "Taldavex", Score = 49984 });
+                    scores.Add(new SaveGameData { PlayerName = "Taldavex", Score = HighscoreScreen.CREATOR_SCORE });
                     for (int i = 0; i < 9; i++)
                     {
                         scores.Add(new SaveGameData { PlayerName = "", Score = 0 });

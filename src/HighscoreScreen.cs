@@ -14,7 +14,7 @@ namespace Merger
     /// </summary>
     class HighscoreScreen : GameScreen
     {
-        const int CREATOR_SCORE = 49984;
+        public const int CREATOR_SCORE = 49984;
 
         int score;
         List<SaveGameData> scores;

@@ -71,7 +71,7 @@ namespace Merger
 
             // Any of the four controllers may press Start; that controller becomes the controlling
             // player for the menus.
-            for (int playerIndex = 0; playerIndex < 4; playerIndex++)
+            for (int playerIndex = 0; playerIndex < InputState.MaxInputs; playerIndex++)
             {
                 GamePadState gamePadState = input.CurrentGamePadStates[playerIndex];
 
